@@ -106,6 +106,22 @@ public class CourseManager : MonoBehaviour
 		}
     }
 
+	/// <summary>
+	/// Takes back what the current hole scored and steps the hole count back, so that the reloaded
+	/// scene's NewHole starts the same hole again.
+	/// </summary>
+	public void RestartHole()
+	{
+		foreach (Player player in players)
+		{
+			if (player.GetThrowsOnHole(currentHole) > 0)
+				player.AddToScore(holePars[currentHole - 1] - player.GetThrowsOnHole(currentHole));
+			player.SetThrows(currentHole, 0);
+		}
+
+		currentHole--;
+	}
+
 	public void UpdateThrows(int player, int throws)
 	{
 		// A score is kept relative to par. For example, 5 throws on the par-4 first hole adds +1.

@@ -78,6 +78,7 @@ public class CourseMenu : MonoBehaviour
 
     public void Replay()
     {
+        CourseManager.manager.RestartHole();
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
 

@@ -18,6 +18,7 @@ public class FlightMechanics : MonoBehaviour
     private Vector3 angularVelocity;
 
     private int counter;
+    private bool keyDown;
 
     public void Awake() {
         // Initial startup loading. Occurs at same time as Start() function,
@@ -27,8 +28,6 @@ public class FlightMechanics : MonoBehaviour
     }
 
     public void FixedUpdate() {
-        // keyDown is reset every step, so this branch never sees a release within the same step.
-        bool keyDown = false;
         if (Input.GetKey(KeyCode.Space)) {
             keyDown = true;
         }
