@@ -42,25 +42,37 @@ public static class Course
 	}
 
 	/// <summary>
-	/// The hand hovers the active disc, grabs it, carries it to from (where given) and lets it go
-	/// with the velocity that the device reports; then frames step until the disc's contact, which
-	/// passes the turn.
+	/// Throws the active disc: grabs it, carries it to from (where given) and lets it go with the
+	/// velocity that the device reports; then frames step until the disc's contact, which passes
+	/// the turn.
 	/// </summary>
 	public static DiscMechanics Throw(Vector3 velocity, Vector3? from = null)
 	{
 		DiscMechanics disc = ActiveDisc();
-		Hand hand = GameObject.Find("Hand").GetComponent<Hand>();
-		hand.transform.position = disc.transform.position;
-		Engine.Step();
-		hand.grab = GrabTypes.Grip;
-		Engine.Step();
+		Hand hand = Grab();
 		hand.transform.position = from ?? hand.transform.position;
-		hand.velocity = velocity;
-		hand.grab = GrabTypes.None;
-		Engine.Step();
+		Release(hand, velocity);
 		for (int i = 0; i < 3000 && disc.GetComponent<TrailRenderer>().enabled; i++)
 			Engine.Step();
 		return disc;
+	}
+
+	/// <summary>The hand hovers the active disc for a frame, then grabs it.</summary>
+	public static Hand Grab()
+	{
+		Hand hand = GameObject.Find("Hand").GetComponent<Hand>();
+		hand.transform.position = ActiveDisc().transform.position;
+		Engine.Step();
+		hand.grab = GrabTypes.Grip;
+		Engine.Step();
+		return hand;
+	}
+
+	public static void Release(Hand hand, Vector3 velocity)
+	{
+		hand.velocity = velocity;
+		hand.grab = GrabTypes.None;
+		Engine.Step();
 	}
 
 	public static DiscMechanics ActiveDisc()

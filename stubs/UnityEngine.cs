@@ -235,8 +235,9 @@ namespace UnityEngine
 
 		public Vector3 position => transform.position;
 
-		public void AddForce(Vector3 f) => force += f;
-		public void AddTorque(Vector3 t) => torque += t;
+		/// <summary>A kinematic body takes no forces.</summary>
+		public void AddForce(Vector3 f) => force += isKinematic ? Vector3.zero : f;
+		public void AddTorque(Vector3 t) => torque += isKinematic ? Vector3.zero : t;
 
 		/// <summary>OnCollisionEnter goes to the object once as it enters each collider.</summary>
 		internal void Step(float dt)
@@ -360,12 +361,13 @@ namespace UnityEngine
 				Load();
 		}
 
-		/// <summary>Takes out every object and clears the input, for a new start.</summary>
+		/// <summary>Takes out every object and clears the clock and the input, for a new start.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject g in GameObject.all.Where(g => g.transform.parent == null).ToArray())
 				Object.Destroy(g);
 			keysHeld.Clear();
+			Time.time = 0;
 			quit = false;
 			pendingScene = null;
 		}
