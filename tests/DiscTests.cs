@@ -51,6 +51,22 @@ public class DiscTests : Play
 		Assert.True(disc.GetComponent<TrailRenderer>().enabled);
 	}
 
+	[Fact]
+	public void WithEaseInTheHeldDiscEasesFromWhereItWasToTheHand()
+	{
+		NewRound("Ann");
+		DiscMechanics disc = Course.ActiveDisc();
+		disc.attachEaseIn = true;
+		Hand hand = Course.Grab();
+		float start = disc.transform.position.z;
+		hand.transform.position += new Vector3(0, 0, 1);
+		Engine.Step();
+		Assert.InRange(disc.transform.position.z, start + 0.01f, start + 0.1f);
+		for (int i = 0; i < 8; i++)
+			Engine.Step();
+		Assert.InRange(disc.transform.position.z, start + 0.95f, start + 1);
+	}
+
 	/// <summary>The disc's rigidbody moves at 10, the hand reports 8 and then 3, and carries it 0.2 m in two frames.</summary>
 	[Theory]
 	[InlineData(ReleaseStyle.NoChange, 10)]
