@@ -38,12 +38,11 @@ public static class Program
 			int hole = CourseManager.manager.GetCurrentHole();
 			DiscMechanics disc = Course.ActiveDisc();
 			string name = GameManager.manager.GetPlayerName(disc.GetComponent<CourseMechanics>().player);
-			Vector3 toBasket = GameObject.Find("Cage").transform.position - disc.transform.position;
-			toBasket.y = 0;
+			Vector3 toBasket = ToBasket(disc);
 			float distance = toBasket.magnitude;
 			Course.Throw(Aim(toBasket, disc.GetComponent<CourseMechanics>().player));
 			string rest = disc.GetComponent<CourseMechanics>().CompletedHole() ? "holed out"
-				: $"rests {Flat(GameObject.Find("Cage").transform.position - disc.transform.position):0.0} m from the basket";
+				: $"rests {ToBasket(disc).magnitude:0.0} m from the basket";
 			Console.WriteLine($"Hole {hole}, {name}, throw {disc.GetThrowCount()} from {distance:0.0} m: {rest}");
 		}
 	}
@@ -59,9 +58,11 @@ public static class Program
 		return toBasket.normalized * (speed * (0.9f + 0.07f * player)) + Vector3.up * (distance > 6 ? 0.5f : 1);
 	}
 
-	private static float Flat(Vector3 v)
+	/// <summary>From the disc to the basket, along the ground.</summary>
+	private static Vector3 ToBasket(DiscMechanics disc)
 	{
-		v.y = 0;
-		return v.magnitude;
+		Vector3 toBasket = GameObject.Find("Cage").transform.position - disc.transform.position;
+		toBasket.y = 0;
+		return toBasket;
 	}
 }
