@@ -55,10 +55,11 @@ public class CourseManager : MonoBehaviour
 
 	/// <summary>
 	/// Clearing the static lets the next scene's copy become manager and run Init, which resets
-	/// scores for a new round.
+	/// scores for a new round. The old manager is destroyed, since no scene load removes it.
 	/// </summary>
 	public void Clear() {
 		manager = null;
+		Destroy(gameObject);
 	}
 
     /// <summary>
