@@ -100,8 +100,8 @@ public class CourseManager : MonoBehaviour
 		{
             nextDisc.SetActive(true);
 
-            GameObject player1 = GameObject.Find("Player");
-            player1.transform.position = GetNewPlayerPosition(nextDisc.transform.position);
+            GameObject playerObj = GameObject.Find("Player");
+            playerObj.transform.position = GetNewPlayerPosition(nextDisc.transform.position);
 
             SetIndicator(nextDisc);
 		}
@@ -142,9 +142,9 @@ public class CourseManager : MonoBehaviour
 
         for (int i = 0; i < totalPlayers; i++)
         {
-            GameObject player = discs.transform.GetChild((currPlayer + i) % totalPlayers).gameObject;
-            if (!player.GetComponent<CourseMechanics>().CompletedHole())
-                return player;
+            GameObject disc = discs.transform.GetChild((currPlayer + i) % totalPlayers).gameObject;
+            if (!disc.GetComponent<CourseMechanics>().CompletedHole())
+                return disc;
         }
 
         return null;
@@ -214,15 +214,15 @@ public class CourseManager : MonoBehaviour
 	/// </summary>
 	public string GetWinningPlayer()
 	{
-		int maxIndex = 0;
+		int minIndex = 0;
 
 		for (int i = 1; i < players.Length; i++)
 		{
-			if (players[i].GetScore() < players[maxIndex].GetScore())
-				maxIndex = i;
+			if (players[i].GetScore() < players[minIndex].GetScore())
+				minIndex = i;
 		}
 
-		return GameManager.manager.GetPlayerName(maxIndex + 1);
+		return GameManager.manager.GetPlayerName(minIndex + 1);
 	}
 
     public int GetCurrentHole()
