@@ -33,8 +33,7 @@ public class CourseMechanics : MonoBehaviour
 
 		if (source) 
 		{
-			AudioClip clip = collided.GetComponent<AudioSource>().clip;
-			collided.gameObject.GetComponent<AudioSource>().PlayOneShot(clip);
+			source.PlayOneShot(source.clip);
 		}
 		print ("Disc " + player + " collided with " + collision.collider.name);
 			
@@ -44,7 +43,6 @@ public class CourseMechanics : MonoBehaviour
         {
             flight.ReleaseDisc(false);
 
-            Vector3 v = rigidbody.velocity;
             Vector3 flatVelocity = rigidbody.velocity;
             flatVelocity.y = 0;
             flatVelocity = flatVelocity.normalized * 0.2f;
@@ -63,8 +61,7 @@ public class CourseMechanics : MonoBehaviour
         {
             complete = true;
 
-			var t = discMechanics.GetThrowCount();
-			CourseManager.manager.UpdateThrows(player, t);
+			CourseManager.manager.UpdateThrows(player, discMechanics.GetThrowCount());
             CourseManager.manager.NextPlayer(player);
         }
     }
