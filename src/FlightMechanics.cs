@@ -106,9 +106,9 @@ public class FlightMechanics : MonoBehaviour
     private float CalculateAngleOfCurve(Vector3 direction) {
         // Calculates the angle around the throw axis, the angle by which the frisbee is horizontally displaced.
         Vector3 planeNormal = Vector3.Cross(direction, Vector3.up);
-        float num2 = planeNormal.magnitude;
-        float num1 = transform.up.magnitude;
-        return Mathf.Asin(Mathf.Abs(Vector3.Dot(planeNormal, transform.up)) / (num2 * num1));
+        float normalMagnitude = planeNormal.magnitude;
+        float upMagnitude = transform.up.magnitude;
+        return Mathf.Asin(Mathf.Abs(Vector3.Dot(planeNormal, transform.up)) / (normalMagnitude * upMagnitude));
     }
 
     private Vector3 CalculateRollTorque(float yawVelocity) {
