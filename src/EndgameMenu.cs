@@ -19,8 +19,8 @@ public class EndgameMenu : MonoBehaviour {
         AdjustButtonsPosition();
 
         string winner = CourseManager.manager.GetWinningPlayer();
-        GameObject text = transform.GetChild(0).GetComponent<Text>().gameObject;
-        text.GetComponent<Text>().text = winner + " Wins!";
+        Text text = transform.GetChild(0).GetComponent<Text>();
+        text.text = winner + " Wins!";
 
         // Each player is added on every enable, so showing this menu twice records the round
         // twice.
@@ -93,9 +93,9 @@ public class EndgameMenu : MonoBehaviour {
     {
         GameObject buttons = transform.GetChild(2).gameObject; // look in editor for better understanding
 
-        // adjust height according to number of columns in scoreboard
-        int columns = 4 - GameObject.Find("GameManager").GetComponent<GameManager>().GetNumPlayers();
-        int heightOffset = columns * 100; // each row is 100 in height
+        // adjust height according to number of unused rows in scoreboard
+        int unusedRows = GameManager.MAX_PLAYERS - GameObject.Find("GameManager").GetComponent<GameManager>().GetNumPlayers();
+        int heightOffset = unusedRows * 100; // each row is 100 in height
 
         Vector3 buttonPosition = buttons.GetComponent<RectTransform>().anchoredPosition3D;
         buttonPosition.y += heightOffset;
